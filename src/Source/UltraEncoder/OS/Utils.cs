@@ -29,23 +29,19 @@ namespace UltraEncoder
         /// <returns>file path the the .exe file</returns>
         public string GetAppPath()
         {
-            string ret = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-            if (ret.StartsWith("file:"))
-            {
-                ret = ret.Remove(0, 6);
-            }
+            string ret = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             return ret;
         }
 
         public void LoadAppSettings(ref Settings AppSettings)
         {
-            if (File.Exists(GetAppPath() + "\\Settings.config"))
+            if (File.Exists(Path.Combine(GetAppPath(), "Settings.config")))
             {
                 XmlSerializer ser;
                 FileStream sreader;
 
                 ser = new XmlSerializer(typeof(Settings));
-                sreader = new FileStream(GetAppPath() + "\\Settings.config", FileMode.Open);
+                sreader = new FileStream(Path.Combine(GetAppPath(), "Settings.config"), FileMode.Open);
 
                 AppSettings = (Settings)ser.Deserialize(sreader);
                 AppSettings.Initialize();
@@ -76,7 +72,7 @@ namespace UltraEncoder
             TextWriter sr;
 
             xmlser = new XmlSerializer(typeof(Settings));
-            sr = new StreamWriter(GetAppPath() + "\\Settings.config", false);
+            sr = new StreamWriter(Path.Combine(GetAppPath(), "Settings.config"), false);
             xmlser.Serialize(sr, AppSettings);
             sr.Close();
         }
