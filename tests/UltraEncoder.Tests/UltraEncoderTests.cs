@@ -12,6 +12,7 @@ namespace UltraEncoder.Tests
         private Utils utils = new Utils();
         private string sConfig;
         private string sChipFile;
+        private string sTagFile;
 
         [SetUp]
         public void SetUp()
@@ -20,6 +21,44 @@ namespace UltraEncoder.Tests
             this.sChipFile = Path.Combine(utils.GetAppPath(), "chips.csv");
             File.Delete(this.sConfig);
             File.Delete(this.sChipFile);
+            this.sTagFile = Path.Combine(utils.GetAppPath(), "COM1.txt");
+            File.Delete(this.sTagFile);
+        }
+
+        private Settings SessionSettings(bool encode)
+        {
+            Settings set = new Settings();
+            set.Filename = this.sChipFile;
+            set.EncodeChips = encode;
+            set.FromRaceNo = 1;
+            set.ToRaceNo = 2;
+            set.TagReadDelay = 10;
+            set.TagWriteDelay = 10;
+            return set;
+        }
+
+        private frmMain StartSession(Settings set)
+        {
+            utils.SaveAppSettings(set);
+            frmMain frm = new frmMain();
+            frm.Show();
+            frm.StartSession();
+            return frm;
+        }
+
+        private void PutTag(string code)
+        {
+            File.WriteAllText(this.sTagFile, code + "\n");
+        }
+
+        private void Pump(Func<bool> done, int ms)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(5);
+            }
         }
 
         [Test]
@@ -79,6 +118,54 @@ namespace UltraEncoder.Tests
             frmMain frm = new frmMain();
             frm.Show();
             Assert.AreEqual("UltraEncoder v1.0", frm.Text);
+            frm.Dispose();
+        }
+
+        [Test]
+        public void SessionEncodesTagsWithRaceNumbersUntilFinished()
+        {
+            Settings set = this.SessionSettings(true);
+            set.TagsPerRaceNo = 2;
+            set.AddPrefix = true;
+            set.Prefix = 1;
+            set.PadLen = 4;
+            set.PreventReEncoding = false;
+            frmMain frm = this.StartSession(set);
+
+            string[] tags = new string[] { "E2001", "E2002", "E2003", "E2004" };
+            for (int i = 0; i < tags.Length; i++)
+            {
+                this.PutTag(tags[i]);
+                this.Pump(() => frm.lstChips.Items.Count > i, 5000);
+                Assert.AreEqual(i + 1, frm.lstChips.Items.Count);
+                if (i == 0)
+                {
+                    this.Pump(() => false, 200);
+                    Assert.AreEqual(1, frm.lstChips.Items.Count, "a tag left on the reader is recorded once");
+                }
+            }
+
+            Assert.AreEqual(new string[] { "1,10001", "1,10001", "2,10002", "2,10002" }, File.ReadAllLines(this.sChipFile));
+            Assert.AreEqual("10002", File.ReadAllLines(this.sTagFile)[0]);
+            Assert.AreEqual("Finished", frm.lblStatus.Text);
+            frm.Dispose();
+        }
+
+        [Test]
+        public void SessionPairsOrRefusesTags()
+        {
+            this.PutTag("E2001");
+            frmMain frm = this.StartSession(this.SessionSettings(false));
+            this.Pump(() => frm.lstChips.Items.Count > 0, 5000);
+            frm.Dispose();
+            Assert.AreEqual(new string[] { "1,E2001" }, File.ReadAllLines(this.sChipFile), "pairing keeps the tag's code");
+            Assert.AreEqual("E2001", File.ReadAllLines(this.sTagFile)[0]);
+
+            frm = this.StartSession(this.SessionSettings(true));
+            this.Pump(() => frm.lblStatus.Text.Contains("already encoded"), 5000);
+            this.Pump(() => false, 100);
+            Assert.AreEqual(0, frm.lstChips.Items.Count, "PreventReEncoding refuses a code already in the chip file");
+            Assert.AreEqual("E2001", File.ReadAllLines(this.sTagFile)[0]);
             frm.Dispose();
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using UltraEncoder;
 
@@ -17,6 +18,11 @@ namespace UltraEncoder
         public Label lblRaceNo;
         public Label lblStatus;
         public ListBox lstChips;
+        private Timer tmrRead;
+        private RfidReader reader = new RfidReader();
+        private int iRaceNo;
+        private int iTagCount;
+        private string sLastCode;
         private Utils utils = new Utils();
         private Settings set = new Settings();
 
@@ -37,8 +43,94 @@ namespace UltraEncoder
             if (frm.ShowDialog() == DialogResult.OK)
             {
                 utils.LoadAppSettings(ref set);
+                this.StartSession();
             }
             frm.Dispose();
+        }
+
+        internal void StartSession()
+        {
+            this.reader.Open(set.ComPort, set.Region, set.Power);
+            this.iRaceNo = set.FromRaceNo;
+            this.iTagCount = 0;
+            this.sLastCode = null;
+            this.lblRaceNo.Text = this.iRaceNo.ToString();
+            this.lblStatus.Text = "Waiting for a tag";
+            this.tmrRead.Interval = set.TagReadDelay;
+            this.tmrRead.Enabled = true;
+        }
+
+        private void tmrRead_Tick(object sender, System.EventArgs e)
+        {
+            string tag = this.reader.ReadTag();
+            if (tag == null || tag == this.sLastCode)
+            {
+                return;
+            }
+
+            string code = tag;
+            if (set.EncodeChips)
+            {
+                if (set.PreventReEncoding && this.IsInChipFile(tag))
+                {
+                    this.lblStatus.Text = "Tag " + tag + " is already encoded";
+                    return;
+                }
+
+                code = this.iRaceNo.ToString();
+                if (set.AddPrefix)
+                {
+                    code = set.Prefix.ToString() + code.PadLeft(set.PadLen, '0');
+                }
+                this.reader.WriteTag(code);
+                System.Threading.Thread.Sleep(set.TagWriteDelay);
+                if (set.VerifyWrite && this.reader.ReadTag() != code)
+                {
+                    this.lblStatus.Text = "Writing tag " + tag + " failed";
+                    return;
+                }
+            }
+            this.RecordChip(code);
+        }
+
+        private bool IsInChipFile(string code)
+        {
+            if (File.Exists(set.Filename))
+            {
+                foreach (string line in File.ReadAllLines(set.Filename))
+                {
+                    string[] fields = line.Split(new char[] { ',' });
+                    if (fields.Length > 1 && fields[1] == code)
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+        private void RecordChip(string code)
+        {
+            string s = this.iRaceNo.ToString() + "," + code;
+            File.AppendAllText(set.Filename, s + Environment.NewLine);
+            this.lstChips.Items.Add(s);
+            this.sLastCode = code;
+            this.lblStatus.Text = "Recorded " + s;
+            Console.Beep(set.BeepFreq, set.BeepLength);
+
+            this.iTagCount++;
+            if (this.iTagCount >= set.TagsPerRaceNo)
+            {
+                this.iRaceNo++;
+                this.iTagCount = 0;
+            }
+            this.lblRaceNo.Text = this.iRaceNo.ToString();
+            if (this.iRaceNo > set.ToRaceNo)
+            {
+                this.tmrRead.Enabled = false;
+                this.reader.Close();
+                this.lblStatus.Text = "Finished";
+            }
         }
 
         private void exitToolStripMenuItem_Click(object sender, System.EventArgs e)
@@ -57,6 +149,7 @@ namespace UltraEncoder
 
         private void InitializeComponent()
         {
+            this.components = new System.ComponentModel.Container();
             this.menuStrip1 = new System.Windows.Forms.MenuStrip();
             this.fileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.newToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -65,6 +158,7 @@ namespace UltraEncoder
             this.lblRaceNo = new System.Windows.Forms.Label();
             this.lblStatus = new System.Windows.Forms.Label();
             this.lstChips = new System.Windows.Forms.ListBox();
+            this.tmrRead = new System.Windows.Forms.Timer(this.components);
             this.menuStrip1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
             this.SuspendLayout();
@@ -130,6 +224,10 @@ namespace UltraEncoder
             this.lstChips.Name = "lstChips";
             this.lstChips.Size = new System.Drawing.Size(384, 174);
             this.lstChips.TabIndex = 5;
+            // 
+            // tmrRead
+            // 
+            this.tmrRead.Tick += new System.EventHandler(this.tmrRead_Tick);
             // 
             // frmMain
             // 
