@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using NUnit.Framework;
 using UltraEncoder;
@@ -166,6 +168,33 @@ namespace UltraEncoder.Tests
             this.Pump(() => false, 100);
             Assert.AreEqual(0, frm.lstChips.Items.Count, "PreventReEncoding refuses a code already in the chip file");
             Assert.AreEqual("E2001", File.ReadAllLines(this.sTagFile)[0]);
+            frm.Dispose();
+        }
+
+        [Test]
+        public void SessionSendsRecordedChipsToSocketClient()
+        {
+            IPAddress address = Dns.Resolve(Dns.GetHostName()).AddressList[0];
+            TcpListener probe = new TcpListener(address, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            Settings set = this.SessionSettings(false);
+            set.WriteToSocket = true;
+            set.SocketPort = port;
+            frmMain frm = this.StartSession(set);
+            TcpClient client = new TcpClient();
+            client.Connect(address, port);
+            this.Pump(() => false, 200);
+            this.PutTag("E2001");
+            this.Pump(() => frm.lstChips.Items.Count > 0, 5000);
+
+            client.ReceiveTimeout = 5000;
+            byte[] buffer = new byte[64];
+            int count = client.GetStream().Read(buffer, 0, buffer.Length);
+            Assert.AreEqual("1,E2001\r\n", System.Text.Encoding.ASCII.GetString(buffer, 0, count));
+            client.Close();
             frm.Dispose();
         }
     }

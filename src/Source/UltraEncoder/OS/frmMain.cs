@@ -20,6 +20,7 @@ namespace UltraEncoder
         public ListBox lstChips;
         private Timer tmrRead;
         private RfidReader reader = new RfidReader();
+        private AsynchronousSocketListener listener = new AsynchronousSocketListener();
         private int iRaceNo;
         private int iTagCount;
         private string sLastCode;
@@ -35,6 +36,10 @@ namespace UltraEncoder
         {
             this.Text = "UltraEncoder v" + utils.GetShortVersionNo();
             utils.LoadAppSettings(ref set);
+            if (set.WriteToSocket)
+            {
+                this.listener.StartListening(set.SocketPort);
+            }
         }
 
         private void newToolStripMenuItem_Click(object sender, System.EventArgs e)
@@ -114,6 +119,7 @@ namespace UltraEncoder
             string s = this.iRaceNo.ToString() + "," + code;
             File.AppendAllText(set.Filename, s + Environment.NewLine);
             this.lstChips.Items.Add(s);
+            this.listener.SendText(s + "\r\n");
             this.sLastCode = code;
             this.lblStatus.Text = "Recorded " + s;
             Console.Beep(set.BeepFreq, set.BeepLength);
