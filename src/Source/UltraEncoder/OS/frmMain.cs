@@ -15,7 +15,7 @@ namespace UltraEncoder
         private ToolStripMenuItem newToolStripMenuItem;
         private ToolStripMenuItem exitToolStripMenuItem;
         private PictureBox pictureBox1;
-        public Label lblRaceNo;
+        private Label lblRaceNo;
         public Label lblStatus;
         public ListBox lstChips;
         private Timer tmrRead;
