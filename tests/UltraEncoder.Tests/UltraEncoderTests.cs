@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -51,6 +52,19 @@ namespace UltraEncoder.Tests
         private void PutTag(string code)
         {
             File.WriteAllText(this.sTagFile, code + "\n");
+        }
+
+        private bool TryConnect(TcpClient client, IPAddress address, int port)
+        {
+            try
+            {
+                client.Connect(address, port);
+            }
+            catch (SocketException)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            return client.Connected;
         }
 
         private void Pump(Func<bool> done, int ms)
@@ -183,6 +197,7 @@ namespace UltraEncoder.Tests
             Settings set = this.SessionSettings(false);
             set.WriteToSocket = true;
             set.SocketPort = port;
+            set.ToRaceNo = 3;
             frmMain frm = this.StartSession(set);
             TcpClient client = new TcpClient();
             client.Connect(address, port);
@@ -194,8 +209,46 @@ namespace UltraEncoder.Tests
             byte[] buffer = new byte[64];
             int count = client.GetStream().Read(buffer, 0, buffer.Length);
             Assert.AreEqual("1,E2001\r\n", System.Text.Encoding.ASCII.GetString(buffer, 0, count));
-            client.Close();
+
+            // A second client connects and the first resets its connection: the second gets the next pair.
+            TcpClient second = new TcpClient();
+            second.Connect(address, port);
+            this.Pump(() => false, 200);
+            client.Client.LingerState = new LingerOption(true, 0);
+            client.Client.Close();
+            this.Pump(() => false, 200);
+            this.PutTag("E2002");
+            this.Pump(() => frm.lstChips.Items.Count > 1, 5000);
+            second.ReceiveTimeout = 5000;
+            count = second.GetStream().Read(buffer, 0, buffer.Length);
+            Assert.AreEqual("2,E2002\r\n", System.Text.Encoding.ASCII.GetString(buffer, 0, count));
+
+            // With no client left, the pair is still recorded.
+            second.Client.LingerState = new LingerOption(true, 0);
+            second.Client.Close();
+            this.Pump(() => false, 200);
+            this.PutTag("E2003");
+            this.Pump(() => frm.lstChips.Items.Count > 2, 5000);
+            Assert.AreEqual("Finished", frm.lblStatus.Text);
             frm.Dispose();
+
+            // The test runner outlives an exception on a socket thread; the program itself must too.
+            probe = new TcpListener(address, 0);
+            probe.Start();
+            set.SocketPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            utils.SaveAppSettings(set);
+            Process app = Process.Start("mono", "\"" + Path.Combine(utils.GetAppPath(), "UltraEncoder.exe") + "\"");
+            client = new TcpClient();
+            this.Pump(() => this.TryConnect(client, address, set.SocketPort) || app.HasExited, 10000);
+            client.Client.LingerState = new LingerOption(true, 0);
+            client.Client.Close();
+            bool ended = app.WaitForExit(1000);
+            if (!ended)
+            {
+                app.Kill();
+            }
+            Assert.IsFalse(ended, "a reset connection must not end the program");
         }
     }
 }

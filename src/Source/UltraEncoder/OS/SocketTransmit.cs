@@ -76,6 +76,10 @@ public class AsynchronousSocketListener
         Socket listener = (Socket)ar.AsyncState;
         Socket handler = listener.EndAccept(ar);
 
+        // Keep accepting, so that a client can reconnect; the newest connection gets the output.
+        listener.BeginAccept(new AsyncCallback(AcceptCallback), listener);
+
+        state = new StateObject();
         state.workSocket = handler;
 
         handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, SocketFlags.None,
@@ -92,7 +96,15 @@ public class AsynchronousSocketListener
         Socket handler = state.workSocket;
 
         // Read data from the client socket. 
-        int bytesRead = handler.EndReceive(ar);
+        int bytesRead = 0;
+        try
+        {
+            bytesRead = handler.EndReceive(ar);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(e.ToString());
+        }
 
         if (bytesRead > 0)
         {
@@ -120,9 +132,16 @@ public class AsynchronousSocketListener
 
         // Begin sending the data to the remote device.
 
-        handler.BeginSend(byteData, 0, byteData.Length, 0,
+        try
+        {
+            handler.BeginSend(byteData, 0, byteData.Length, 0,
 
-            new AsyncCallback(SendCallback), handler);
+                new AsyncCallback(SendCallback), handler);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(e.ToString());
+        }
 
     }
 
