@@ -119,7 +119,7 @@ namespace UltraEncoder
 
                     if ((rows > 0))
                     {
-                        this.edtToNo.Value = Convert.ToInt32(lastno);
+                        this.edtToNo.Value = lastno;
                     }
 
                     sr.Close();
@@ -145,14 +145,14 @@ namespace UltraEncoder
         private void frmFile_Load(object sender, System.EventArgs e)
         {
             utils.LoadAppSettings(ref set);
-            this.edtFromNo.Value = (decimal)set.FromRaceNo;
-            this.edtToNo.Value = (decimal)set.ToRaceNo;
+            this.edtFromNo.Value = set.FromRaceNo;
+            this.edtToNo.Value = set.ToRaceNo;
             this.cbEncode.Checked = set.EncodeChips;
             cbEncode_CheckedChanged(null, e);
-            this.edtTagsPer.Value = (decimal)set.TagsPerRaceNo;
+            this.edtTagsPer.Value = set.TagsPerRaceNo;
             this.cbAddPrefix.Checked = set.AddPrefix;
             this.edtPrefix.Text = set.Prefix.ToString();
-            this.edtCodeLen.Value = (decimal)set.PadLen;
+            this.edtCodeLen.Value = set.PadLen;
             cbAddPrefix_CheckedChanged(null, null);
 
             if (File.Exists(set.Filename))
