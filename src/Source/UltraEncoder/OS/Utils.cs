@@ -16,10 +16,8 @@ namespace UltraEncoder
         public string GetShortVersionNo()
         {
             string[] ver;
-            string temp;
 
-            temp = Application.ProductVersion;
-            ver = temp.Split('.');
+            ver = Application.ProductVersion.Split('.');
             return ver[0] + "." + ver[1];
         }
 
@@ -29,8 +27,7 @@ namespace UltraEncoder
         /// <returns>file path the the .exe file</returns>
         public string GetAppPath()
         {
-            string ret = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
-            return ret;
+            return Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
         }
 
         public void LoadAppSettings(ref Settings AppSettings)
