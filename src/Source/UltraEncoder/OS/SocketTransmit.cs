@@ -88,8 +88,6 @@ public class AsynchronousSocketListener
 
     public static void ReadCallback(IAsyncResult ar)
     {
-        String Data = String.Empty;
-
         // Retrieve the state object and the handler socket  
         // from the asynchronous state object.
         StateObject state = (StateObject)ar.AsyncState;
@@ -112,8 +110,6 @@ public class AsynchronousSocketListener
             state.sb.Append(Encoding.ASCII.GetString(
                   state.buffer, 0, bytesRead));
 
-            Data = state.sb.ToString();
-
                 // Get data from remote device
                 handler.BeginReceive(state.buffer, 0, StateObject.BufferSize, SocketFlags.None,
                 new AsyncCallback(ReadCallback), state);
@@ -134,7 +130,7 @@ public class AsynchronousSocketListener
 
         try
         {
-            handler.BeginSend(byteData, 0, byteData.Length, 0,
+            handler.BeginSend(byteData, 0, byteData.Length, SocketFlags.None,
 
                 new AsyncCallback(SendCallback), handler);
         }
@@ -160,7 +156,7 @@ public class AsynchronousSocketListener
 
             // Complete sending the data to the remote device.
 
-            int bytesSent = handler.EndSend(ar);
+            handler.EndSend(ar);
 
         }
 
